@@ -124,7 +124,6 @@ namespace WindowsFormsApplication1
 
         private void timer1_Tick(object sender, EventArgs e)
         {
-            int i;
             if (state == eState.STATE_ERASING)
             {
                 // Post-decrement means the count reaches zero and still waits one more tick, so
@@ -150,8 +149,7 @@ namespace WindowsFormsApplication1
                     // the driver, so it tracks data actually sent rather than data queued. It
                     // stays within 0..fileBufferSize because fileBuffer_offset never exceeds
                     // fileBufferSize.
-                    i = fileBuffer_offset - serialPort1.BytesToWrite;
-                    progressBar1.Value = i;
+                    progressBar1.Value = fileBuffer_offset - serialPort1.BytesToWrite;
                     break;
 
                 case eState.STATE_LOOKING_FOR_TINYTRAK4:
