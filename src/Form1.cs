@@ -128,7 +128,7 @@ namespace WindowsFormsApplication1
             {
                 // Post-decrement means the count reaches zero and still waits one more tick, so
                 // with sleepCount = 5 the upload starts on the sixth tick after erasing begins.
-                if (sleepCount-- <= 00)
+                if (sleepCount-- <= 0)
                 {
                     state = eState.STATE_SENDING_FILE;
                     stateText.Text = "Uploading firmware..";
